@@ -32,6 +32,8 @@ namespace LogOutputSample
 			{
 				// モニター起動していない場合は、Windowダイアログを表示
 				MessageBox.Show("UnicoMonitor が起動していません", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				mainLog.Dispose();
+				subLog.Dispose();
 				// Returning here skips all logging; no message is sent when the monitor is not
 				// running.
 				return;
@@ -49,6 +51,10 @@ namespace LogOutputSample
 				message = String.Format("(x86 C#) 01234567890123456789 for Sub : [{0}]", i+1);
 				subLog.Print(message);
 			}
+
+			// ロガーの終了
+			mainLog.Dispose();
+			subLog.Dispose();
 		}
 	}
 } // of namespace LogOutputSample

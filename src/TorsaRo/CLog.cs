@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace TorsaRo
 {
-	class CLog
+	class CLog : IDisposable
 	{
 		//---------------------------------
 		//	E X T E R N A L   D L L   R E F
@@ -101,7 +101,7 @@ namespace TorsaRo
 		~CLog()
 		{
 			// The finalizer runs on the GC thread at an unspecified time, possibly at process
-			// exit, so the stop call is not tied to the last Print.
+			// exit, so the stop call here is not tied to the last Print; Dispose stops at once.
 			if (m_Handle != 0)
 			{
 				StopLogPrinter(m_Handle);
@@ -109,6 +109,18 @@ namespace TorsaRo
 				// twice.
 				m_Handle = 0;
 			}
+		}
+
+
+		//! ロガーの終了
+		public void Dispose()
+		{
+			if (m_Handle != 0)
+			{
+				StopLogPrinter(m_Handle);
+				m_Handle = 0;
+			}
+			GC.SuppressFinalize(this);
 		}
 
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -23,6 +24,25 @@ namespace LogOutputSample.Tests
 			CLog log = new CLog("127.0.0.1", port, "MA", 0);
 			Assert.Equal(0u, log.WaitMonitorReady(300));
 			Assert.Equal(0u, log.Print("lost"));
+		}
+
+		[Fact]
+		public void DisposeClosesTheConnectionAtOnce()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			CLog log = new CLog("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, "MA", 0);
+			Assert.Equal(1u, log.WaitMonitorReady(1000));
+			using (TcpClient client = listener.AcceptTcpClient())
+			using (var reader = new StreamReader(client.GetStream()))
+			{
+				client.ReceiveTimeout = 2000;
+				log.Print("last");
+				log.Dispose();
+				Assert.Equal("MA last", reader.ReadLine());
+				Assert.Null(reader.ReadLine());
+			}
+			listener.Stop();
 		}
 
 		[Fact]
